@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives the caller's telephone number as text.
+/// </summary>
+delegate void AlohaEventHandler(string telNumber);
