@@ -102,7 +102,7 @@ namespace valtavex {
         Directory.CreateDirectory( mmDef.MM_PATH_APP_DIR ) ;
       }
 
-      string[] fileNames    =   Directory.GetFiles( mmDef.MM_PATH_APP_DIR + @"\" , "*.ini" )  ;
+      string[] fileNames    =   Directory.GetFiles( mmDef.MM_PATH_APP_DIR + @"/" , "*.ini" )  ;
       
       // 一旦クリアする
       dgv.Rows.Clear();

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
-using MrManager;
-using MrManager_Temple;
 using System.Text.RegularExpressions;
 
 namespace valtavex

@@ -33,16 +33,16 @@ namespace valtavex {
             if (!System.IO.Directory.Exists(def.MM_PATH_TMP)) {
                 System.IO.Directory.CreateDirectory(def.MM_PATH_TMP);
             }
-            String copyPoint = def.MM_PATH_TMP + "\\point.csv";
-            String copyPointTrs = def.MM_PATH_TMP + "\\point_trs.csv";
-            String copyCustomer = def.MM_PATH_TMP + "\\customer.csv";
-            String copyTel = def.MM_PATH_TMP + "\\tel.csv";
-            String copyIni = def.MM_PATH_TMP + "\\valtavex.ini";
-            String copyMailBody = def.MM_PATH_TMP + "\\automailbody.txt";
-            String copyCoupon = def.MM_PATH_TMP + "\\coupon.csv";
-            String copyPromo = def.MM_PATH_TMP + "\\promotion.csv";
-            String copyProduct = def.MM_PATH_TMP + "\\product.csv";
-            String copyPos = def.MM_PATH_TMP + "\\pos.csv";
+            String copyPoint = def.MM_PATH_TMP + "/point.csv";
+            String copyPointTrs = def.MM_PATH_TMP + "/point_trs.csv";
+            String copyCustomer = def.MM_PATH_TMP + "/customer.csv";
+            String copyTel = def.MM_PATH_TMP + "/tel.csv";
+            String copyIni = def.MM_PATH_TMP + "/valtavex.ini";
+            String copyMailBody = def.MM_PATH_TMP + "/automailbody.txt";
+            String copyCoupon = def.MM_PATH_TMP + "/coupon.csv";
+            String copyPromo = def.MM_PATH_TMP + "/promotion.csv";
+            String copyProduct = def.MM_PATH_TMP + "/product.csv";
+            String copyPos = def.MM_PATH_TMP + "/pos.csv";
 
             try {
                 // コピー実行
@@ -91,16 +91,16 @@ namespace valtavex {
             if (!System.IO.Directory.Exists(def.MM_PATH_TMP)) {
                 System.IO.Directory.CreateDirectory(def.MM_PATH_TMP);
             }
-            String copyPoint = def.MM_PATH_TMP + "\\point.csv";
-            String copyPointTrs = def.MM_PATH_TMP + "\\point_trs.csv";
-            String copyCustomer = def.MM_PATH_TMP + "\\customer.csv";
-            String copyTel = def.MM_PATH_TMP + "\\tel.csv";
-            String copyIni = def.MM_PATH_TMP + "\\valtavex.ini";
-            String copyMailBody = def.MM_PATH_TMP + "\\automailbody.txt";
-            String copyCoupon = def.MM_PATH_TMP + "\\coupon.csv";
-            String copyPromo = def.MM_PATH_TMP + "\\promotion.csv";
-            String copyProduct = def.MM_PATH_TMP + "\\product.csv";
-            String copyPos = def.MM_PATH_TMP + "\\pos.csv";
+            String copyPoint = def.MM_PATH_TMP + "/point.csv";
+            String copyPointTrs = def.MM_PATH_TMP + "/point_trs.csv";
+            String copyCustomer = def.MM_PATH_TMP + "/customer.csv";
+            String copyTel = def.MM_PATH_TMP + "/tel.csv";
+            String copyIni = def.MM_PATH_TMP + "/valtavex.ini";
+            String copyMailBody = def.MM_PATH_TMP + "/automailbody.txt";
+            String copyCoupon = def.MM_PATH_TMP + "/coupon.csv";
+            String copyPromo = def.MM_PATH_TMP + "/promotion.csv";
+            String copyProduct = def.MM_PATH_TMP + "/product.csv";
+            String copyPos = def.MM_PATH_TMP + "/pos.csv";
             try {
                 // コピー実行
                 if (System.IO.File.Exists(copyPoint)) {
@@ -286,7 +286,7 @@ namespace valtavex {
             for (int i = 0; i < filenames.Length; i++) {
                 String src = filenames[i];
                 if (System.IO.File.Exists(src)) {
-                    String dest = def.MM_PATH_BACKUP_DIR + "\\" + System.IO.Path.GetFileName(filenames[i]) + "." + currg.ToString();
+                    String dest = def.MM_PATH_BACKUP_DIR + "/" + System.IO.Path.GetFileName(filenames[i]) + "." + currg.ToString();
                     System.IO.File.Copy(src, dest, true);
                 }
             }
