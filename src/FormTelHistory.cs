@@ -91,7 +91,6 @@ namespace valtavex
             this.dataGridViewTelHistory.Columns[2].Width = 150;
             // Column 3 carries the customer id for the open handlers; it is hidden but must stay
             // the fourth column, since they read it by index.
-            this.dataGridViewTelHistory.Columns[3].Width = 000;
             this.dataGridViewTelHistory.Columns[3].Visible = false;
 
             // フォント設定。
