@@ -413,7 +413,7 @@ namespace valtavex
         public String saveForDebug(String output_filename)
         {
             // フォーマットは下記の通り
-            //ICチップID, 会員ID, 氏名, ふりがな, 郵便番号, 住所, TEL, 性別, 生年月日, 年代, メールアドレス, 顧客ランク, 備考１, 備考２, 備考３
+            //ICチップID, 会員ID, 氏名, ふりがな, 郵便番号, 住所, TEL, 性別, 生年月日, 年代, メールアドレス, 顧客ランク, 勤務先, 所属, 備考１, 備考２, 備考３
 
             MmDef mmdef = new MmDef();
             MmCrypt mmcrypt = new MmCrypt();
@@ -455,9 +455,9 @@ namespace valtavex
                     if (!Regex.IsMatch(tbl.memo3, "^ErrorData:")) { tbl.memo3 = "OK"; } else { tbl.memo3 = "NG"; }
                     if (!Regex.IsMatch(tbl.age, "^ErrorData:")) { tbl.age = "OK"; } else { tbl.age = "NG"; }
                     if (!Regex.IsMatch(tbl.rank, "^ErrorData:")) { tbl.rank = "OK"; } else { tbl.rank = "NG"; }
-                    if (!Regex.IsMatch(tbl.company, "^ErrorData:")) { tbl.rank = "OK"; } else { tbl.rank = "NG"; }
-                    if (!Regex.IsMatch(tbl.division, "^ErrorData:")) { tbl.rank = "OK"; } else { tbl.rank = "NG"; }
-                    allrows[j] = tbl.id + "," + tbl.stapoid + "," + tbl.name + "," + tbl.furigana + "," + tbl.zip + "," + tbl.address + "," + tbl.tel + "," + tbl.sex + "," + tbl.birth + "," + tbl.age + "," + tbl.mail_address + "," + tbl.rank + "," + tbl.memo1 + "," + tbl.memo2 + "," + tbl.memo3;
+                    if (!Regex.IsMatch(tbl.company, "^ErrorData:")) { tbl.company = "OK"; } else { tbl.company = "NG"; }
+                    if (!Regex.IsMatch(tbl.division, "^ErrorData:")) { tbl.division = "OK"; } else { tbl.division = "NG"; }
+                    allrows[j] = tbl.id + "," + tbl.stapoid + "," + tbl.name + "," + tbl.furigana + "," + tbl.zip + "," + tbl.address + "," + tbl.tel + "," + tbl.sex + "," + tbl.birth + "," + tbl.age + "," + tbl.mail_address + "," + tbl.rank + "," + tbl.company + "," + tbl.division + "," + tbl.memo1 + "," + tbl.memo2 + "," + tbl.memo3;
                     j++;
                 } // while
 

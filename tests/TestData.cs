@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
 using Xunit;
@@ -40,6 +41,19 @@ namespace valtavex
         internal static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true)[0];
+        }
+
+        // 旧方式（DES）の暗号文を作る（鍵の先頭8バイトを鍵とIVに使う）
+        internal static string Des(string sKey, string str)
+        {
+            byte[] key = new byte[8];
+            byte[] src = Encoding.UTF8.GetBytes(sKey);
+            Buffer.BlockCopy(src, 0, key, 0, Math.Min(8, src.Length));
+            byte[] plain = Encoding.UTF8.GetBytes(str);
+            using (DES des = DES.Create())
+            {
+                return Convert.ToBase64String(des.CreateEncryptor(key, key).TransformFinalBlock(plain, 0, plain.Length));
+            }
         }
 
         internal static TblCustomer Customer(string id, string stapoid, string name, string tel, string mail)
