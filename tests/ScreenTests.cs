@@ -107,9 +107,8 @@ namespace valtavex
             using (Form1 main = new Form1())
             {
                 main.Show();
-                FormTelHistory form = new FormTelHistory();
-                form.Owner = main;
-                form.Show();
+                Find<Button>(main, "buttonTelHistory").PerformClick();
+                FormTelHistory form = (FormTelHistory)Assert.Single(main.OwnedForms);
                 DataGridView grid = Find<DataGridView>(form, "dataGridViewTelHistory");
                 Assert.Equal(2, grid.Rows.Count);
                 // 新しい着信が先頭
