@@ -135,7 +135,7 @@ namespace valtavex
                             savebuf[count] = value;
                             count++;
                             flg1 = false;
-                            break;
+                            continue;
                         }
                         savebuf[count] = s;
                         count++;

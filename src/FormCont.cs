@@ -215,11 +215,16 @@ namespace valtavex
                         {
                             // アイコンが未選択なら何もしない。
                             labelContSelection.Text = "ボタンを押して選択してください";
-                            // The continue skips the sleep at the end of the loop, so this branch
-                            // polls the reader again at once.
+                            // カードは記録していないので、選択されるまで画面を更新して待ち、同じカードを読み直す。
+                            Application.DoEvents();
+                            Thread.Sleep(200);
                             continue;
                         }
                         tbl.id = idm;
+                        // 記録したカードは、メール送信が失敗しても置かれている間は再び記録しない。
+                        // Reached only when the read worked; a failed read leaves the last IDm as it
+                        // was.
+                        ret_idm_old = idm;
                         // The touch is saved and the beep plays before the customer lookup, so a
                         // failing lookup or mail still leaves the touch recorded.
                         dbcont.save(tbl);
@@ -237,9 +242,6 @@ namespace valtavex
                             sendMail(tblcus);
                         }
                     }
-                    // Reached only when the read worked; a failed read leaves the last IDm as it
-                    // was.
-                    ret_idm_old = idm;
                 }
                 catch (Exception ex)
                 {

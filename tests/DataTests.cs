@@ -136,14 +136,15 @@ namespace valtavex
         {
             DbAppIni db = new DbAppIni();
             string file = Path.Combine(def.MM_PATH_DATA_DIR, "app.ini");
-            Write(file, "#TITLE", "お知らせ", "#MAILBODY", "1行目", "2行目", "#EXEC_DATETIME", "2026.01.01 09:00:00");
+            // 置き換える節の後ろの節もそのまま書き戻される
+            Write(file, "#TITLE", "お知らせ", "#EXEC_DATETIME", "2026.01.01 09:00:00", "#SUBJECT", "件名", "#MAILBODY", "1行目", "2行目");
             Assert.Equal(new[] { "1行目", "2行目" }, db.loadAttr(file, "MAILBODY"));
             Assert.Empty(db.loadAttr(file, "EXPIRY_DATE"));
             Assert.True(db.isExecutable(file));
 
             db.saveAttr(file, "EXEC_DATETIME", "2026.12.14 10:00:00");
             db.saveAttr(file, "STATE", "済");
-            Assert.Equal(new[] { "#TITLE", "お知らせ", "#MAILBODY", "1行目", "2行目", "#EXEC_DATETIME", "2026.12.14 10:00:00", "#STATE", "済" }, Lines(file));
+            Assert.Equal(new[] { "#TITLE", "お知らせ", "#EXEC_DATETIME", "2026.12.14 10:00:00", "#SUBJECT", "件名", "#MAILBODY", "1行目", "2行目", "#STATE", "済" }, Lines(file));
 
             Write(file, "#TITLE", "お知らせ", "#MAILBODY", "@@@REPLACE@@@様");
             Assert.False(db.isExecutable(file));

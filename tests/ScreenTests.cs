@@ -29,6 +29,9 @@ namespace valtavex
         {
             string card = Path.Combine(def.MM_PATH_DATA_DIR, "card.txt");
             Environment.SetEnvironmentVariable("FELICA_CARD", card);
+            // タッチ通知メールの対象（送信はライセンス確認で止まる）
+            new DbCustomer().saveWithEncrypt(Customer("0123456789ABCDEF", "M001", "山田太郎", "", "taro@example.jp"));
+            new DbSettings().saveSettings("contMail2Flg", "1");
             FormCont form = null;
             Thread ui = new Thread(() =>
             {
@@ -42,6 +45,18 @@ namespace valtavex
                     typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { EventArgs.Empty });
                 };
                 activate.Start();
+                // カードを置いたまま選択を促されたら、画面のメッセージループから分類を選ぶ
+                System.Windows.Forms.Timer choose = new System.Windows.Forms.Timer();
+                choose.Interval = 100;
+                choose.Tick += (s, e) =>
+                {
+                    if (Find<Label>(form, "labelContSelection").Text == "ボタンを押して選択してください")
+                    {
+                        choose.Stop();
+                        Find<RadioButton>(form, "radioButton2").Checked = true;
+                    }
+                };
+                choose.Start();
                 form.ShowDialog();
             });
             ui.Start();
@@ -49,15 +64,10 @@ namespace valtavex
             {
                 Assert.True(WaitFor(() => form != null && form.IsHandleCreated));
                 File.WriteAllText(card, "0123456789ABCDEF");
-                Thread.Sleep(1000);
-                Assert.Equal(0, ContLines());   // 未選択では記録しない
-                File.Delete(card);
-
-                form.Invoke((MethodInvoker)(() => Find<RadioButton>(form, "radioButton2").Checked = true));
-                File.WriteAllText(card, "0123456789ABCDEF");
                 Assert.True(WaitFor(() => ContLines() == 1));
                 Thread.Sleep(1000);
-                Assert.Equal(1, ContLines());   // 置いたままのカードは1回だけ
+                Assert.Equal(1, ContLines());   // 置いたままのカードは、メールが失敗しても1回だけ
+                Assert.Equal("2", Lines(def.MM_PATH_CONT_CSV)[0].Split(',')[2]);
 
                 File.WriteAllText(card, "00112233445566FF");
                 Assert.True(WaitFor(() => ContLines() == 2));
@@ -68,6 +78,7 @@ namespace valtavex
             }
             finally
             {
+                File.Delete(card);   // 読み取りの繰り返しが止まらなくても画面が応答するように
                 form.Invoke((MethodInvoker)(() => Find<Button>(form, "button1").PerformClick()));
                 ui.Join();
                 Environment.SetEnvironmentVariable("FELICA_CARD", null);
