@@ -28,7 +28,6 @@ namespace valtavex {
         // Without a port name, port stays null and isActive returns false.
         return;
       }
-      ActiveFlg = true;
       this.comPort   =   comPort ;
       port = new SerialPort( this.comPort , 9600, Parity.Even, 7, StopBits.One );
       port.DataReceived += new SerialDataReceivedEventHandler(SerialPort_DataReceived);
@@ -36,8 +35,10 @@ namespace valtavex {
         port.Open();
       } catch ( Exception e ) {
         string ee  =   e.Message ;
+        // 開けないポートでは受信しない（isActiveはfalseのまま）
         return ;
       }
+      ActiveFlg = true;
       port.DtrEnable = true;
       port.RtsEnable = true;
       this.onPhoneCall = onPhoneCall;
@@ -52,7 +53,11 @@ namespace valtavex {
       byte[] buf = new byte[1024];
       int size = p.Read( buf , 0 , 1024 );
       telNumber    =    System.Text.Encoding.GetEncoding("Shift_JIS").GetString(buf, 0, size);
-      // Takes 20 characters from index 10; a read shorter than 30 characters throws.
+      // Takes 20 characters from index 10; a read shorter than 30 characters is not a whole
+      // caller line and is dropped.
+      if( telNumber.Length < 30 ){
+        return;
+      }
       telNumber  =  telNumber.Substring( 10 , 20 );
       telNumber  =  telNumber.Trim()  ;
       // 前回処理した同じ番号での更新情報であれば、電話番号の処理をしない

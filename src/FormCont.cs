@@ -9,6 +9,7 @@ namespace valtavex
     public partial class FormCont : Form
     {
         private bool canceled = false;
+        private bool reading = false;     // 読み取りの繰り返しが動いている
         public bool s1 = true;
         public bool s2 = true;
         public bool s3 = true;
@@ -176,10 +177,16 @@ namespace valtavex
 
         /// <summary>
         /// Runs the whole read loop on the UI thread, kept responsive only by the DoEvents calls;
-        /// it returns only on cancel, and the form is redrawn only in between.
+        /// it returns only on cancel, and the form is redrawn only in between. Activated again
+        /// while the loop runs, it returns at once and the running loop goes on.
         /// </summary>
         private void FormCont_Activated(object sender, EventArgs e)
         {
+            if (reading)
+            {
+                return;
+            }
+            reading = true;
             DbCustomer dbcus = new DbCustomer();
             TblCustomer tblcus = new TblCustomer();
             string idm = "";
@@ -200,6 +207,7 @@ namespace valtavex
 
                 try
                 {
+                    idm = "";
                     using (FelicaLib.Felica felica = new FelicaLib.Felica())
                     {
                         // Felicaを読む
@@ -222,8 +230,6 @@ namespace valtavex
                         }
                         tbl.id = idm;
                         // 記録したカードは、メール送信が失敗しても置かれている間は再び記録しない。
-                        // Reached only when the read worked; a failed read leaves the last IDm as it
-                        // was.
                         ret_idm_old = idm;
                         // The touch is saved and the beep plays before the customer lookup, so a
                         // failing lookup or mail still leaves the touch recorded.
@@ -246,6 +252,11 @@ namespace valtavex
                 catch (Exception ex)
                 {
                     string tmp = ex.Message;
+                    // 読み取りに失敗した（カードが離された）ら、次に置かれたカードは同じカードでも記録する。
+                    if (idm == "")
+                    {
+                        ret_idm_old = "";
+                    }
                     Application.DoEvents();
 
                     Thread.Sleep(200);

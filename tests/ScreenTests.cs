@@ -33,16 +33,17 @@ namespace valtavex
             new DbCustomer().saveWithEncrypt(Customer("0123456789ABCDEF", "M001", "山田太郎", "", "taro@example.jp"));
             new DbSettings().saveSettings("contMail2Flg", "1");
             FormCont form = null;
+            // ウィンドウマネージャのないXvfbではActivatedが来ないので、前面になったときと同じく発生させる
+            Action activated = () => typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { EventArgs.Empty });
             Thread ui = new Thread(() =>
             {
                 form = new FormCont();
-                // ウィンドウマネージャのないXvfbではActivatedが来ないので、表示後に前面になったときと同じく発生させる
                 System.Windows.Forms.Timer activate = new System.Windows.Forms.Timer();
                 activate.Interval = 100;
                 activate.Tick += (s, e) =>
                 {
                     activate.Stop();
-                    typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { EventArgs.Empty });
+                    activated();
                 };
                 activate.Start();
                 // カードを置いたまま選択を促されたら、画面のメッセージループから分類を選ぶ
@@ -65,6 +66,7 @@ namespace valtavex
                 Assert.True(WaitFor(() => form != null && form.IsHandleCreated));
                 File.WriteAllText(card, "0123456789ABCDEF");
                 Assert.True(WaitFor(() => ContLines() == 1));
+                form.BeginInvoke(activated);   // 読み取り中に再び前面になっても、読み取りは重ねて始まらない
                 Thread.Sleep(1000);
                 Assert.Equal(1, ContLines());   // 置いたままのカードは、メールが失敗しても1回だけ
                 Assert.Equal("2", Lines(def.MM_PATH_CONT_CSV)[0].Split(',')[2]);
@@ -75,6 +77,12 @@ namespace valtavex
                 Assert.Equal("00112233445566FF", cols[1]);
                 Assert.Equal("2", cols[2]);
                 Assert.Equal(DateTime.Now.ToString("yyyy.MM.dd"), cols[0].Substring(0, 10));
+
+                // 離して置き直した同じカードは、また記録する
+                File.Delete(card);
+                Thread.Sleep(1000);
+                File.WriteAllText(card, "00112233445566FF");
+                Assert.True(WaitFor(() => ContLines() == 3));
             }
             finally
             {
@@ -215,6 +223,8 @@ namespace valtavex
             using (Form1 main = new Form1())
             {
                 main.Show();
+                // 開けないポートでは受信しない
+                Assert.False(new AlohaUSB(main.aloha_onPhoneCall, "COM99").isActive());
                 // シリアルポートのスレッドから呼ばれる
                 Thread port = new Thread(() => main.aloha_onPhoneCall("09011112222"));
                 port.Start();
