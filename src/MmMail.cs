@@ -108,9 +108,12 @@ namespace valtavex
                     to_address
                 );
             }
-            catch
+            catch (Exception ex)
             {
-                return;
+                //
+                //メールアドレスエラー
+                //
+                throw new Exception("E-MMMAIL0002:メールアドレスが不正です", ex);
             }
 
 

@@ -213,12 +213,12 @@ namespace valtavex {
                 o = baseUrl + "?a=a";
             }
 
-            // ログイン状態に付加して返す
+            // ログイン状態に付加して返す（管理者用パスワードもパスワードと同じく暗号化する）
             return o +
-                "&st=" + storeId +
-                "&u=" + userId +
+                "&st=" + Uri.EscapeDataString(storeId) +
+                "&u=" + Uri.EscapeDataString(userId) +
                 "&ss=" + passwd +
-                "&ss2=" + systemPasswd;
+                "&ss2=" + crypt.encrypt_for_url(systemPasswd, clientRemotePass);
         }
 
         /// <summary>
@@ -422,12 +422,12 @@ namespace valtavex {
             else {
                 o = baseUrl + "?a=a";
             }
-            // ログイン状態に付加して返す
+            // ログイン状態に付加して返す（管理者用パスワードもパスワードと同じく暗号化する）
             return o +
-                "&st=" + storeId +
-                "&u=" + userId +
+                "&st=" + Uri.EscapeDataString(storeId) +
+                "&u=" + Uri.EscapeDataString(userId) +
                 "&ss=" + passwd +
-                "&ss2=" + systemPasswd;
+                "&ss2=" + crypt.encrypt_for_url(systemPasswd, clientRemotePass);
         }
 
         public void backupAll() {

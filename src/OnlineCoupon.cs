@@ -127,7 +127,7 @@ namespace valtavex
             {   //サーバーエラー
 
                 serverResponse = System.Text.Encoding.Convert(System.Text.Encoding.GetEncoding("EUC-JP"), System.Text.Encoding.GetEncoding("UTF-7"), serverResponse);
-                resBuf = System.Text.Encoding.ASCII.GetString(serverResponse);
+                resBuf = System.Text.Encoding.UTF7.GetString(serverResponse);
 
                 response_txt = resBuf;
             }

@@ -95,6 +95,11 @@ namespace valtavex
             Assert.Equal("taro@example.jp", m.To);
             Assert.Equal("ポイントのお知らせ", m.Subject);
             Assert.Equal("山田様\n残高は120ポイントです", m.Body.TrimEnd('\n'));
+
+            // 宛先が不正なら送らずにエラーにする
+            Exception ex = Assert.ThrowsAny<Exception>(() => new ClsSendMail().sendMail("taro@@example", "件名", "本文"));
+            Assert.StartsWith("E-MMMAIL0002", ex.Message);
+            Assert.Single(Received());
         }
 
         [Fact]

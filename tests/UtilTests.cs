@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace valtavex
@@ -87,12 +88,15 @@ namespace valtavex
             db.saveSettings("loginPasswd", "admin");
             string url = util.getUrlWithLogin("http://www.service.example/api/stapo/a.php");
             Assert.StartsWith("http://www.service.example/api/stapo/a.php?a=a&st=DEFAULT&u=shop1&ss=", url);
-            Assert.EndsWith("&ss2=admin", url);
-            string ss = url.Substring(url.IndexOf("&ss=") + 4, url.IndexOf("&ss2=") - url.IndexOf("&ss=") - 4);
-            Assert.Equal("パスワード", new MmCrypt().decrypt(def.MM_SKEY_REMOTE_PASSWD, Uri.UnescapeDataString(ss)));
+            // パスワードも管理者用パスワードも暗号化して送る
+            Func<string, string, string> secret = (u, name) =>
+                new MmCrypt().decrypt(def.MM_SKEY_REMOTE_PASSWD, Uri.UnescapeDataString(Regex.Match(u, "&" + name + "=([^&]*)").Groups[1].Value));
+            Assert.Equal("パスワード", secret(url, "ss"));
+            Assert.Equal("admin", secret(url, "ss2"));
+            Assert.Equal("admin", secret(util.getUploadUrl("http://x/b.php"), "ss2"));
 
-            db.saveSettings("storeid", "S01");
-            Assert.StartsWith("http://x/b.php?id=1&st=S01&u=shop1&ss=", util.getUrlWithLogin("http://x/b.php?id=1"));
+            db.saveSettings("storeid", "S&1");
+            Assert.StartsWith("http://x/b.php?id=1&st=S%261&u=shop1&ss=", util.getUrlWithLogin("http://x/b.php?id=1"));
         }
     }
 }
