@@ -24,16 +24,17 @@ namespace valtavex
             // 暗号化されたファイルの読み込み
             string retstr = "";
             int count = 0;
+            StreamReader sr = null;
             try
             {
                 Encoding enc = Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new StreamReader(mmdef.MM_PATH_AUTO_MAIL_BODY, enc);
+                sr = new StreamReader(mmdef.MM_PATH_AUTO_MAIL_BODY, enc);
 
                 while (sr.Peek() != -1)
                 {
-                    // An empty retstr here puts no separator first, so if the first lines decrypt
-                    // to empty text, later lines are joined without their newlines.
-                    if (retstr == "")
+                    // Only the first line has no separator before it, so leading empty lines are
+                    // kept.
+                    if (count == 0)
                     {
                         retstr += mmcrip.decrypt(mmdef.getSkey(), sr.ReadLine());
                     }
@@ -48,6 +49,13 @@ namespace valtavex
             catch (Exception)
             {
                 return null;
+            }
+            finally
+            {
+                if (sr != null)
+                {
+                    sr.Close();
+                }
             }
 
             return retstr;

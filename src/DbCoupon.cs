@@ -45,7 +45,7 @@ namespace valtavex
             System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
 
             //** クーポンcsvファイル読み込み
-            System.IO.StreamReader rdr;
+            System.IO.StreamReader rdr = null;
             try
             {
                 rdr = new System.IO.StreamReader(mc.MM_PATH_COUPON_CSV, enc);//入力保存用CSVファイル
@@ -65,21 +65,27 @@ namespace valtavex
                     }
 
                     inlen++;
-                    // The buffer holds 10000 lines, indexed 0 to 9999. The check runs after the
-                    // increment, so reading stops only once inlen reaches 10001; the 10001st line
-                    // lands at index 10000 and throws before the check.
-                    if (inlen > 10000)
+                    // The buffer grows when full, so every line is read and written back.
+                    if (inlen == inbuf.Length)
                     {
-                        break;
+                        System.Array.Resize(ref inbuf, inlen * 2);
                     }
                 }
                 rdr.Close();
             }
-            catch (System.Exception e)
+            catch (System.IO.FileNotFoundException e)
             {
                 // A missing file lands here with inlen at 0, so the rewrite below creates the file
-                // holding only the new line.
+                // holding only the new line. Any other read error is passed on and the file is
+                // not rewritten.
                 string a = e.Message;
+            }
+            finally
+            {
+                if (rdr != null)
+                {
+                    rdr.Close();
+                }
             }
 
             // The new line is appended only when no existing row matched, so each id and coupon
@@ -119,10 +125,11 @@ namespace valtavex
             // Round-tripping through the date string drops the time of day, so a coupon ending
             // today gives Days of 0 and still counts as valid.
             System.DateTime dtToday = System.DateTime.Parse(dt.ToString("yyyy/MM/dd"));
+            System.IO.StreamReader rdr = null;
             try
             {
                 System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-                System.IO.StreamReader rdr = new System.IO.StreamReader(mc.MM_PATH_COUPON_CSV, enc);
+                rdr = new System.IO.StreamReader(mc.MM_PATH_COUPON_CSV, enc);
 
                 while (rdr.Peek() != -1)
                 {
@@ -149,6 +156,13 @@ namespace valtavex
             catch (System.Exception e)
             {
                 string a = e.Message;
+            }
+            finally
+            {
+                if (rdr != null)
+                {
+                    rdr.Close();
+                }
             }
 
             return tblcoupons;
@@ -259,10 +273,11 @@ namespace valtavex
             //** ファイルが存在しなければ終了
             if (!System.IO.File.Exists(mc.MM_PATH_COUPON_CSV)) return null;
 
+            System.IO.StreamReader rdr = null;
             try
             {
                 System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-                System.IO.StreamReader rdr = new System.IO.StreamReader(mc.MM_PATH_COUPON_CSV, enc);
+                rdr = new System.IO.StreamReader(mc.MM_PATH_COUPON_CSV, enc);
 
                 while (rdr.Peek() != -1)
                 {
@@ -301,6 +316,13 @@ namespace valtavex
             catch (System.Exception e)
             {
                 errMsg = "E:COUPON_REPLACE_ID_ERROR:" + e.Message;
+            }
+            finally
+            {
+                if (rdr != null)
+                {
+                    rdr.Close();
+                }
             }
 
             return errMsg;

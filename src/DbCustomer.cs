@@ -39,9 +39,10 @@ namespace valtavex
             System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
 
 
+            StreamReader sr = null;
             try
             {
-                 StreamReader sr = new StreamReader(mm_def.MM_PATH_CUSTOMER_CSV, enc);
+                 sr = new StreamReader(mm_def.MM_PATH_CUSTOMER_CSV, enc);
                  while (sr.Peek() != -1)
                  {
                      allrows[j] = sr.ReadLine();
@@ -57,15 +58,19 @@ namespace valtavex
                          Flag = true;
                      }
                      j++;
-                     // allrows holds 100000 entries, and this is where reading stops near that
-                     // count.
-                     if (j > 100000) {break;}
+                     // allrows grows when full, so every row is read and written back.
+                     if (j == allrows.Length) { Array.Resize(ref allrows, j * 2); }
                  } // while
                  sr.Close();
             }
-            catch (Exception e)
+            catch (FileNotFoundException e)
             {
+                // マスタがまだないときだけ新しく作る。読めなかったときは書き戻さない（他の顧客を失わない）。
                 String s = e.Message;
+            }
+            finally
+            {
+                if (sr != null) { sr.Close(); }
             }
             int linenum = j;
 
@@ -128,13 +133,14 @@ namespace valtavex
             int j = 0;
             String error_text;
 
+            StreamReader sr = null;
             try
             {
                System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
 
                 if (System.IO.File.Exists(mmdef.MM_PATH_CUSTOMER_CSV))
                 {
-                    StreamReader sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
+                    sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
                     while (sr.Peek() != -1)
                     {
                         tmpbuf = sr.ReadLine().Split(',');
@@ -181,6 +187,7 @@ namespace valtavex
             }
             finally
             {
+                if (sr != null) { sr.Close(); }
             }
             return null;
         }
@@ -202,10 +209,11 @@ namespace valtavex
             TblCustomer tbl = new TblCustomer();
             int j = 0; int line_num = 0; string err = null;
 
+            StreamReader sr = null;
             try
             {
                     System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-                    StreamReader sr = new StreamReader(input_filename, enc);
+                    sr = new StreamReader(input_filename, enc);
                     String[] tmpbuf;
 
                     while (sr.Peek() != -1)
@@ -263,6 +271,7 @@ namespace valtavex
             }
             finally
             {
+                if (sr != null) { sr.Close(); }
             }
             return err;
         }
@@ -293,11 +302,12 @@ namespace valtavex
             int j = 0, line_num = 0;
             string err = null;
 
+            StreamReader sr = null;
             try
             {
                 System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
 
-                StreamReader sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
+                sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
                 while (sr.Peek() != -1)
                 {
                     tmpbuf = sr.ReadLine().Split(',');
@@ -333,6 +343,7 @@ namespace valtavex
             }
             finally
             {
+                if (sr != null) { sr.Close(); }
             }
 
 
@@ -360,10 +371,11 @@ namespace valtavex
             int j = 0;
             String error_text;
 
+            StreamReader sr = null;
             try
             {
                 System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
+                sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
                 while (sr.Peek() != -1)
                 {
                     tmpbuf = sr.ReadLine().Split(',');
@@ -401,6 +413,7 @@ namespace valtavex
             }
             finally
             {
+                if (sr != null) { sr.Close(); }
             }
             return null;
         }
@@ -428,9 +441,10 @@ namespace valtavex
 
             System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
 
+            StreamReader sr = null;
             try
             {
-                StreamReader sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
+                sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
                 while (sr.Peek() != -1)
                 {
                     tmpbuf = sr.ReadLine().Split(',');
@@ -486,6 +500,7 @@ namespace valtavex
             }
             finally
             {
+                if (sr != null) { sr.Close(); }
             }
             return null;
         }
@@ -611,10 +626,11 @@ namespace valtavex
             MmDef mmdef = new MmDef();
 
             TblCustomer tbl = new TblCustomer();
+            StreamReader sr = null;
             try
             {
                 System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
+                sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
                 String[] tmpbuf;
 
                 while (sr.Peek() != -1)
@@ -638,6 +654,7 @@ namespace valtavex
             }
             finally
             {
+                if (sr != null) { sr.Close(); }
             }
 
             return tbl;
@@ -707,10 +724,11 @@ namespace valtavex
             List<TblCustomer> list = new List<TblCustomer>();
             String furigana_decrypt;
 
+            StreamReader sr = null;
             try
             {
                 System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
+                sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
 
                 while (sr.Peek() != -1)
                 {
@@ -739,6 +757,7 @@ namespace valtavex
             }
             finally
             {
+                if (sr != null) { sr.Close(); }
             }
 
             return list;
@@ -755,10 +774,11 @@ namespace valtavex
 
             List<TblCustomer> list = new List<TblCustomer>();
 
+            StreamReader sr = null;
             try
             {
                 System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
+                sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
 
                 while (sr.Peek() != -1)
                 {
@@ -782,6 +802,7 @@ namespace valtavex
             }
             finally
             {
+                if (sr != null) { sr.Close(); }
             }
 
             return list;
@@ -799,10 +820,11 @@ namespace valtavex
 
             List<TblCustomer> list = new List<TblCustomer>();
 
+            StreamReader sr = null;
             try
             {
                 System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
+                sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
 
                 while (sr.Peek() != -1)
                 {
@@ -828,6 +850,7 @@ namespace valtavex
             }
             finally
             {
+                if (sr != null) { sr.Close(); }
             }
 
             return list;
@@ -917,10 +940,11 @@ namespace valtavex
             List<TblCustomer> list = new List<TblCustomer>();
             
 
+            StreamReader sr = null;
             try
             {
                 System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
+                sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
 
                 while (sr.Peek() != -1)
                 {
@@ -1010,7 +1034,7 @@ namespace valtavex
                                                         // turns this filter off.
                                                         if ((pointlimitday <= limit_day_val && limit_day_val != 0 && pointlimitday >= 0 && str_limitday != "") || (pointlimitday <= -1 && limit_day_val == -1 || str_limitday == ""))
                                                         {
-                                                            if (birth_month == month || str_birth == "") 
+                                                            if (birth_month == month || birth_month == 0) 
                                                             {
                                                                 TblCustomer tbl = readTable(tmpbuf);
                                                                 tbl = decrypt(tbl);
@@ -1036,6 +1060,7 @@ namespace valtavex
             }
             finally
             {
+                if (sr != null) { sr.Close(); }
             }
 
             return list;
@@ -1060,10 +1085,11 @@ namespace valtavex
                 return tbl;
             }
 
+            StreamReader sr = null;
             try
             {
                 System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
+                sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
 
                 while (sr.Peek() != -1)
                 {
@@ -1093,6 +1119,7 @@ namespace valtavex
             }
             finally
             {
+                if (sr != null) { sr.Close(); }
             }
 
             return tbl;
@@ -1164,11 +1191,12 @@ namespace valtavex
 
              string errorcode = null;
              
+             StreamReader sr = null;
              try
              {
      
                 System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
+                sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
                 
                 while (sr.Peek() != -1)
                 {
@@ -1216,6 +1244,7 @@ namespace valtavex
             
             finally
              {
+                 if (sr != null) { sr.Close(); }
              }
             return errorcode;
         }
@@ -1240,11 +1269,12 @@ namespace valtavex
 
             string errorcode = null;
 
+            StreamReader sr = null;
             try
             {
 
                 System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
+                sr = new StreamReader(mmdef.MM_PATH_CUSTOMER_CSV, enc);
 
                 while (sr.Peek() != -1)
                 {
@@ -1291,6 +1321,7 @@ namespace valtavex
 
             finally
             {
+                if (sr != null) { sr.Close(); }
             }
             return errorcode;
         }

@@ -24,14 +24,15 @@ namespace valtavex
             // 暗号化されたファイルの読み込み
             string retstr = "";
             int count = 0;
+            StreamReader sr = null;
             try
             {
                 Encoding enc = Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new StreamReader(filename, enc);
+                sr = new StreamReader(filename, enc);
 
                 while (sr.Peek() != -1)
                 {
-                    if (retstr == "")
+                    if (count == 0)
                     {
                         retstr += mmcrip.decrypt(mmdef.getSkey(), sr.ReadLine());
                     }
@@ -46,6 +47,13 @@ namespace valtavex
             catch (Exception)
             {
                 return null;
+            }
+            finally
+            {
+                if (sr != null)
+                {
+                    sr.Close();
+                }
             }
 
             return retstr;
@@ -87,11 +95,14 @@ namespace valtavex
                     {
                         tmparr[0] = mmcrip.decrypt(sKeyOld, tmparr[0]);
                     }
-                    // With an empty new key the array slot stays null, which is written out as an
-                    // empty line.
+                    // An empty new key means the line is written as plain text.
                     if (!(sKeyNew.Equals("")))
                     {
                         strretarr[count] = mmcrip.crypt(sKeyNew, tmparr[0]);
+                    }
+                    else
+                    {
+                        strretarr[count] = tmparr[0];
                     }
                     count += 1;
                 }

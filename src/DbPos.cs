@@ -95,7 +95,8 @@ namespace valtavex
         //**
         public void getSummaryByDate(string tdate)
         {
-            // Totals are reset first, so a failed read leaves them at 0 or partially summed.
+            // Totals are reset first. A missing file leaves them at 0; any other read error is passed
+            // on to the caller.
             amount = 0;
             num = 0;
 
@@ -104,6 +105,7 @@ namespace valtavex
             //** ファイル操作
             MmDef mc = new MmDef();
 
+            System.IO.StreamReader rdr = null;
             try
             {
                 string[] tmpbuf;
@@ -111,7 +113,7 @@ namespace valtavex
 
                 //** 入力ファイルをオープン
                 System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
-                System.IO.StreamReader rdr = new System.IO.StreamReader(mc.MM_PATH_POS_CSV, enc);
+                rdr = new System.IO.StreamReader(mc.MM_PATH_POS_CSV, enc);
 
                 while (rdr.Peek() != -1)
                 {
@@ -122,7 +124,7 @@ namespace valtavex
                     tmpdate = tbl.row_id.Substring(0, 8);
                     if (tmpdate.Equals(tdate))
                     {
-                        // A non-integer price throws and ends the summary with partial totals.
+                        // A non-integer price throws, and the summary fails.
                         amount = amount + int.Parse(tbl.price);
                         // num counts distinct idm values for the day, not lines. Two lines with
                         // the same idm add both prices but count as one.
@@ -135,9 +137,16 @@ namespace valtavex
                 }
                 rdr.Close();
             }
-            catch (System.Exception e)
+            catch (System.IO.FileNotFoundException e)
             {
                 string a = e.Message;
+            }
+            finally
+            {
+                if (rdr != null)
+                {
+                    rdr.Close();
+                }
             }
         }
 

@@ -16,10 +16,11 @@ namespace valtavex
         {
             MmDef cMMDef = new MmDef();
             TblProduct tbl = null;
+            StreamReader sr = null;
             try
             {
                 Encoding encoding = Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new StreamReader(cMMDef.MM_PATH_PRODUCT_CSV, encoding);
+                sr = new StreamReader(cMMDef.MM_PATH_PRODUCT_CSV, encoding);
 
                 // Reads until end of file and stops at the first row whose first column equals id;
                 // later duplicates are ignored.
@@ -43,6 +44,13 @@ namespace valtavex
             {
                 String excepsion_message = e3.Message;
                 return null;
+            }
+            finally
+            {
+                if (sr != null)
+                {
+                    sr.Close();
+                }
             }
 
             return tbl;

@@ -36,10 +36,11 @@ namespace valtavex
             string[] tmpbuf;
             TblPromotion tbl = new TblPromotion();
 
+            StreamReader sr = null;
             try
             {
                 Encoding enc = Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new System.IO.StreamReader(def.MM_PATH_PROMOTION_CSV, enc);
+                sr = new System.IO.StreamReader(def.MM_PATH_PROMOTION_CSV, enc);
 
                 while (sr.Peek() != -1)
                 {
@@ -57,6 +58,13 @@ namespace valtavex
             {
                 string err = ex.Message;
             }
+            finally
+            {
+                if (sr != null)
+                {
+                    sr.Close();
+                }
+            }
             return tbl;
         }
 
@@ -73,15 +81,17 @@ namespace valtavex
                 return null;
             }
             
+            StreamReader sr = null;
             try
             {
                 Encoding enc = Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new System.IO.StreamReader(def.MM_PATH_PROMOTION_CSV, enc);
+                sr = new System.IO.StreamReader(def.MM_PATH_PROMOTION_CSV, enc);
 
                 while (sr.Peek() != -1)
                 {
                     tmpbuf = sr.ReadLine().Split(',');
-                    if (tmpbuf[4].Contains(id))
+                    // The target holds ids separated by ";", and only a whole id matches.
+                    if (System.Array.IndexOf(tmpbuf[4].Split(';'), id) >= 0)
                     {
                         tbl = readTable(tmpbuf);
                         tbl = decrypt(tbl);
@@ -93,6 +103,13 @@ namespace valtavex
             catch (Exception ex)
             {
                 string err = ex.Message;
+            }
+            finally
+            {
+                if (sr != null)
+                {
+                    sr.Close();
+                }
             }
             return list;
         }
@@ -149,10 +166,11 @@ namespace valtavex
             TblPromotion tbl;
             int count = 0;
             string errmsg = null;
+            StreamReader sr = null;
             try
             {
                 Encoding enc = Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new System.IO.StreamReader(def.MM_PATH_PROMOTION_CSV, enc);
+                sr = new System.IO.StreamReader(def.MM_PATH_PROMOTION_CSV, enc);
 
                 string[] tmpbuf;
                 while (sr.Peek() != -1)
@@ -173,7 +191,7 @@ namespace valtavex
                             encrypt(tbl, sKeyNew);
                         }
 
-                        buffer[count] = writeTable(tbl);
+                        buffer[count] = writeTableSaveDate(tbl);
                         count++;
                     }
                 }
@@ -194,6 +212,13 @@ namespace valtavex
             {
                 errmsg = "E:M0007-1:" + ex.Message;
             }
+            finally
+            {
+                if (sr != null)
+                {
+                    sr.Close();
+                }
+            }
 
             return errmsg;
         }
@@ -213,10 +238,11 @@ namespace valtavex
             int count2 = 0;
             int count3 = 0;
             String errmsg = null;
+            StreamReader sr = null;
             try
             {
                 Encoding enc = Encoding.GetEncoding("Shift_JIS");
-                StreamReader sr = new StreamReader(def.MM_PATH_PROMOTION_CSV, enc);
+                sr = new StreamReader(def.MM_PATH_PROMOTION_CSV, enc);
 
                 string[] tmpbuf = new string[13];
                 string[] targetbuf;
@@ -274,6 +300,13 @@ namespace valtavex
             catch (Exception ex)
             {
                 errmsg = "E:PROMOTION_REPLACE_ID_ERROR:" + ex.Message;
+            }
+            finally
+            {
+                if (sr != null)
+                {
+                    sr.Close();
+                }
             }
 
             return errmsg;

@@ -23,7 +23,7 @@ namespace valtavex
             System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
 
             //** 設定ファイル読み込み
-            System.IO.StreamReader rdr;
+            System.IO.StreamReader rdr = null;
             try
             {
                 rdr = new System.IO.StreamReader(mc.MM_PATH_VALTAVEX_INI, enc);//入力保存用CSVファイル
@@ -43,11 +43,10 @@ namespace valtavex
                     }
 
                     inlen++;
-                    // Same limit as the coupon buffer: the check follows the increment, so a file
-                    // over 10000 lines overflows the array.
-                    if (inlen > 10000)
+                    // Same as the coupon buffer: it grows when full, so every line is kept.
+                    if (inlen == inbuf.Length)
                     {
-                        break;
+                        System.Array.Resize(ref inbuf, inlen * 2);
                     }
                 }
                 rdr.Close();
@@ -57,6 +56,13 @@ namespace valtavex
                 // A missing file leaves inlen at 0, so the file is created holding just this
                 // setting.
                 string a = e.Message;
+            }
+            finally
+            {
+                if (rdr != null)
+                {
+                    rdr.Close();
+                }
             }
 
             int len = inlen;

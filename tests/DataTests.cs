@@ -41,6 +41,25 @@ namespace valtavex
             Assert.Single(db.loadDataById("M2"));
         }
 
+        [Fact]
+        public void CouponUpdateWritesBackEveryLineOrLeavesTheFileAlone()
+        {
+            DbCoupon db = new DbCoupon();
+            // 10000行を超えても全行を書き戻す
+            string[] many = Enumerable.Range(0, 10001).Select(i => "M" + i + ",CP1").ToArray();
+            Write(def.MM_PATH_COUPON_CSV, many);
+            TblCoupon added = Coupon("M9", "CP9", "2099/12/31", "");
+            db.updateData(added);
+            Assert.Equal(many.Concat(new[] { db.writeTable(added) }), Lines(def.MM_PATH_COUPON_CSV));
+
+            // 会員IDだけの行があれば書き直さずにエラーにし、ファイルを開いたままにしない
+            Write(def.MM_PATH_COUPON_CSV, "M1,CP1", "M9", "M2,CP1");
+            Assert.ThrowsAny<Exception>(() => db.updateData(added));
+            Assert.Equal(new[] { "M1,CP1", "M9", "M2,CP1" }, Lines(def.MM_PATH_COUPON_CSV));
+            db.saveData(added);
+            Assert.Equal(4, Lines(def.MM_PATH_COUPON_CSV).Length);
+        }
+
         private static TblPos Pos(string rowId, string price)
         {
             TblPos tbl = new TblPos();
@@ -162,6 +181,10 @@ namespace valtavex
 
             db.convertMailBody(file, def.getSkey(), "新しい鍵");
             Assert.Equal(new[] { "@CUST_NAME@様", "ご来店ありがとうございます" }, Lines(file).Select(l => crypt.decrypt("新しい鍵", l)));
+
+            // 新しい鍵が空なら平文で書き直す
+            db.convertMailBody(file, "新しい鍵", "");
+            Assert.Equal(new[] { "@CUST_NAME@様", "ご来店ありがとうございます" }, Lines(file));
         }
 
         [Fact]
