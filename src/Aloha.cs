@@ -1,4 +1,7 @@
-/// <summary>
-/// Receives the caller's telephone number as text.
-/// </summary>
-delegate void AlohaEventHandler(string telNumber);
+namespace valtavex
+{
+    /// <summary>
+    /// Receives the caller's telephone number as text.
+    /// </summary>
+    delegate void AlohaEventHandler(string telNumber);
+}

@@ -4,8 +4,6 @@ using System.Text;
 using System.IO.Ports;
 
 namespace valtavex {
-  public delegate void AlohaEventHandler( string msg );
-
   /// <summary>
   /// Reads caller numbers from a serial port and passes each to onPhoneCall.
   /// </summary>
