@@ -66,8 +66,7 @@ namespace valtavex
         /// カードのIDmを読み込んで、16進数文字列に変換して返す
         private string read(FelicaLib.Felica felica)
         {
-            // 0xFFFF is the wildcard system code, so polling accepts any card.
-            felica.Polling(0xFFFF);
+            felica.Polling((int)FelicaLib.SystemCode.Any);
             byte[] data = felica.IDm();
             string idm = "";
             for (int i = 0; i < data.Length; i++)

@@ -130,7 +130,7 @@ namespace valtavex
             SmtpClient client = new SmtpClient(smtp_server, smtp_port);
 
             client.Host = smtp_server;
-            client.Credentials = (ICredentialsByHost)
+            client.Credentials =
                 new NetworkCredential(
                     smtp_userid,
                     smtp_passwd);
