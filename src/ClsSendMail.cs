@@ -28,7 +28,7 @@ namespace valtavex {
       string  popPort        =   dbSettings.loadSettings("popPort");
       string  mailAddress    =   mmCrypt.decrypt( mmDef.MM_SKEY_LOCAL_PASSWD , dbSettings.loadSettings("mailAddress" ) )   ;
       string  sendAutoMail   =   dbSettings.loadSettings("sendAutoMail") ;
-      string  auth1          =   dbSettings.loadSettings("needPopAuth");    // POP before SMTPオプション
+      string  needPopAuth    =   dbSettings.loadSettings("needPopAuth");    // POP before SMTPオプション
       string  needSSL        =   dbSettings.loadSettings("needSSL");    //SMTPTLS オプション
 
       DbCustomer dbCustomer  =   new DbCustomer() ;
@@ -44,7 +44,7 @@ namespace valtavex {
         if( target != ""  &&  tbl.notifyMailFlg == "1" ){
           mail.setSmtpServerInfo( smtpServer , smtpUser , smtpPasswd ) ;
           mail.setPopServerInfo( popServer , smtpUser , smtpPasswd ) ;
-          if( auth1.Equals("1") ){
+          if( needPopAuth.Equals("1") ){
             mail.setPopFlg( true ) ;
           }
           if( needSSL.Equals("1") ){
@@ -79,7 +79,7 @@ namespace valtavex {
       string  popPort        =   dbSettings.loadSettings("popPort");
       string  mailAddress    =   mmCrypt.decrypt( mmDef.MM_SKEY_LOCAL_PASSWD , dbSettings.loadSettings("mailAddress" ) )   ;
       string  sendAutoMail   =   dbSettings.loadSettings("sendAutoMail") ;
-      string  auth1          =   dbSettings.loadSettings("needPopAuth");    // POP before SMTPオプション
+      string  needPopAuth    =   dbSettings.loadSettings("needPopAuth");    // POP before SMTPオプション
       string  needSSL        =   dbSettings.loadSettings("needSSL");    //SMTPTLS オプション
 
       string target ;
@@ -97,7 +97,7 @@ namespace valtavex {
         if( target != ""  &&  tbl.notifyMailFlg == "1"){
           mail.setSmtpServerInfo( smtpServer , smtpUser , smtpPasswd ) ;
           mail.setPopServerInfo( popServer , smtpUser , smtpPasswd ) ;
-          if( auth1.Equals("1") ){
+          if( needPopAuth.Equals("1") ){
             mail.setPopFlg( true ) ;
           }
           if( needSSL.Equals("1") ){
@@ -133,7 +133,7 @@ namespace valtavex {
       string  popPort         =   dbSettings.loadSettings("popPort");
 
       string  sendAutoMail    =   dbSettings.loadSettings("sendAutoMail") ;
-      string  auth1           =   dbSettings.loadSettings("needPopAuth");    // POP before SMTPオプション
+      string  needPopAuth     =   dbSettings.loadSettings("needPopAuth");    // POP before SMTPオプション
       string  needSSL         =   dbSettings.loadSettings("needSSL");    //SMTPTLS オプション
 
       string  mailAddress     =   mmCrypt.decrypt( mmDef.MM_SKEY_LOCAL_PASSWD , dbSettings.loadSettings("mailAddress" ) )   ;
@@ -143,7 +143,7 @@ namespace valtavex {
       if( to_mailaddress != "" ){
         mail.setSmtpServerInfo( smtpServer , smtpUser , smtpPasswd ) ;
         mail.setPopServerInfo( popServer , smtpUser , smtpPasswd ) ;
-        if( auth1.Equals("1") ){
+        if( needPopAuth.Equals("1") ){
           mail.setPopFlg( true ) ;
         }
         if( needSSL.Equals("1") ){

@@ -287,7 +287,7 @@ namespace valtavex {
       string[]         buf           ;
 
       // 送信先の顧客を取得する
-      List<TblCustomer> taboritu  =   dbCust.loadAllDataMail() ;
+      List<TblCustomer> customers  =   dbCust.loadAllDataMail() ;
       
       // APPID is required; appid[0] throws when it is absent.
       List<string>  appid            =   dbAppIni.loadAttr( filename  ,  "APPID" )  ;
@@ -324,7 +324,7 @@ namespace valtavex {
           buf   =   list1val.Split(':') ;
           switch( buf[0] ){
             case "ELAPS_DAY_EQ":
-              taboritu   =   exec_elaps_day( taboritu , int.Parse( buf[1] ) ) ;
+              customers   =   exec_elaps_day( customers , int.Parse( buf[1] ) ) ;
               break;
           }
         }
@@ -351,7 +351,7 @@ namespace valtavex {
         if( !tryFlg ){
           // Sending comes before recording. If it throws partway, some customers have the mail
           // while EXEC_DATETIME is unwritten and the definition stays runnable.
-          mail( taboritu , tlist[0] , mm )  ;
+          mail( customers , tlist[0] , mm )  ;
 
           exec_date_time   =   today.ToString( "yyyy.MM.dd HH:mm:ss" ) ;
          
@@ -378,16 +378,16 @@ namespace valtavex {
           tblPromotion.limit_date   =   limitDate ;
 
           DbCoupon dbCoupon         =   new DbCoupon() ;
-          foreach( var vvv in taboritu ){
+          foreach( var customer in customers ){
             // target becomes each customer id followed by ';', e.g. "12;34;", including customers
             // mail() skips for lacking an address.
-            ss  =  ss + vvv.id + ";" ;
+            ss  =  ss + customer.id + ";" ;
             // クーポン発生の場合
             if( mailType1[0].Trim().Equals( "COUPON" ) ){
               dbCoupon  =   new DbCoupon() ;
               TblCoupon tblCoupon  =   new TblCoupon() ;
 
-              tblCoupon.id         =   vvv.id ;
+              tblCoupon.id         =   customer.id ;
               tblCoupon.coupon_no  =   couponId ;
               tblCoupon.limit_date =   limitDate ;
               dbCoupon.saveData( tblCoupon ) ;
@@ -396,7 +396,7 @@ namespace valtavex {
           tblPromotion.target       =   ss ;
           dbPromotion.saveData( tblPromotion ) ;
         }else{
-          mailTry( taboritu , tlist[0] , mm ) ;
+          mailTry( customers , tlist[0] , mm ) ;
         }
       }
     }
@@ -409,20 +409,20 @@ namespace valtavex {
     public List<TblCustomer> exec_elaps_day( List<TblCustomer> orgs , int elaps_day ){
       // 返却用リスト
       List<TblCustomer>   rets  =   new List<TblCustomer>() ;
-      DateTime dt1;  // 今日日付
-      TimeSpan ts1;
-      DateTime dt2;
-      int      dt3;
+      DateTime today;  // 今日日付
+      TimeSpan span;
+      DateTime initialDate;
+      int      days;
 
       DateTime now          =  DateTime.Now ;
-      dt1   =   now.Date ;
+      today   =   now.Date ;
 
       foreach( var row in orgs ){
         if( row.initial_date != null && !row.initial_date.Equals("")){
-          dt2   =   DateTime.Parse( row.initial_date + " 00:00:00" ).Date ;
-          ts1   =   dt1 - dt2 ;
-          dt3   =   ts1.Days ;
-          if( dt3 == elaps_day ){
+          initialDate   =   DateTime.Parse( row.initial_date + " 00:00:00" ).Date ;
+          span   =   today - initialDate ;
+          days   =   span.Days ;
+          if( days == elaps_day ){
             rets.Add( row )  ;
           }
         }
@@ -457,9 +457,9 @@ namespace valtavex {
       OnlineCoupon   onl      =   new OnlineCoupon() ;
       string   cm       =  onl.getCmByLic() ;
       
-      int    diplayCount  =   1  ;
+      int    displayCount  =   1  ;
      
-      diplayCount  =   1  ;
+      displayCount  =   1  ;
 
       string[] title  =   { 
         "No" , "メールアドレス" , "ＩＤ" , "　会員Ｎｏ　" , "氏名"
@@ -476,14 +476,14 @@ namespace valtavex {
         if( list1val.id == "" || list1val.mail_address.Equals("") ){
           continue ;
         }
-        plist[0]  =   diplayCount.ToString() ;
+        plist[0]  =   displayCount.ToString() ;
         plist[1]  =   list1val.mail_address ;
         plist[2]  =   list1val.id ;
         plist[3]  =   list1val.stapoid ;
         plist[4]  =   list1val.name ;
         html.setTableData( plist ) ;
 
-        diplayCount++  ;
+        displayCount++  ;
       }
       html.setText( "<br /><br />" ) ;
       html.closeTable() ;

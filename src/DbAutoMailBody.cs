@@ -19,7 +19,7 @@ namespace valtavex
         public string getAutoMailBody()
         {
             MmDef mmdef = new MmDef();
-            MmCrypt mmcrip = new MmCrypt();
+            MmCrypt mmcrypt = new MmCrypt();
 
             // 暗号化されたファイルの読み込み
             string retstr = "";
@@ -36,11 +36,11 @@ namespace valtavex
                     // kept.
                     if (count == 0)
                     {
-                        retstr += mmcrip.decrypt(mmdef.getSkey(), sr.ReadLine());
+                        retstr += mmcrypt.decrypt(mmdef.getSkey(), sr.ReadLine());
                     }
                     else
                     {
-                        retstr += System.Environment.NewLine + mmcrip.decrypt(mmdef.getSkey(), sr.ReadLine());
+                        retstr += System.Environment.NewLine + mmcrypt.decrypt(mmdef.getSkey(), sr.ReadLine());
                     }
                     count += 1;
                 }

@@ -19,7 +19,7 @@ namespace valtavex
         public string getMailBody(string filename)
         {
             MmDef mmdef = new MmDef();
-            MmCrypt mmcrip = new MmCrypt();
+            MmCrypt mmcrypt = new MmCrypt();
 
             // 暗号化されたファイルの読み込み
             string retstr = "";
@@ -34,11 +34,11 @@ namespace valtavex
                 {
                     if (count == 0)
                     {
-                        retstr += mmcrip.decrypt(mmdef.getSkey(), sr.ReadLine());
+                        retstr += mmcrypt.decrypt(mmdef.getSkey(), sr.ReadLine());
                     }
                     else
                     {
-                        retstr += System.Environment.NewLine + mmcrip.decrypt(mmdef.getSkey(), sr.ReadLine());
+                        retstr += System.Environment.NewLine + mmcrypt.decrypt(mmdef.getSkey(), sr.ReadLine());
                     }
                     count += 1;
                 }
@@ -62,7 +62,7 @@ namespace valtavex
         // セキュリティキー変更の際に呼ばれる。
         public void convertMailBody(string filename, string sKeyOld, string sKeyNew)
         {
-            MmCrypt mmcrip = new MmCrypt();
+            MmCrypt mmcrypt = new MmCrypt();
             MmDef mmdef = new MmDef();
 
 
@@ -93,12 +93,12 @@ namespace valtavex
                     // An empty old key means the line is read as plain text.
                     if (!(sKeyOld.Equals("")))
                     {
-                        tmparr[0] = mmcrip.decrypt(sKeyOld, tmparr[0]);
+                        tmparr[0] = mmcrypt.decrypt(sKeyOld, tmparr[0]);
                     }
                     // An empty new key means the line is written as plain text.
                     if (!(sKeyNew.Equals("")))
                     {
-                        strretarr[count] = mmcrip.crypt(sKeyNew, tmparr[0]);
+                        strretarr[count] = mmcrypt.crypt(sKeyNew, tmparr[0]);
                     }
                     else
                     {

@@ -45,7 +45,7 @@ namespace valtavex
 
         /// <summary>
         /// Row layout:
-        /// row_id,id,unit_price,siire_price,num,price,sales_datatime,create_datetime,idm, then
+        /// row_id,id,unit_price,siire_price,num,price,sales_datetime,create_datetime,idm, then
         /// seven empty fields.
         /// </summary>
         public string writeTable(TblPos tbl, string datetime)
@@ -58,7 +58,7 @@ namespace valtavex
                 tbl.siire_price + "," +
                 tbl.num + "," +
                 tbl.price + "," +
-                tbl.sales_datatime + "," +
+                tbl.sales_datetime + "," +
                 datetime + "," + //create_datetimeはこっちで作る
                 tbl.idm + ",,,,,,,";
 
@@ -83,7 +83,7 @@ namespace valtavex
                 tbl.siire_price + "," +
                 tbl.num + "," +
                 tbl.price + "," +
-                tbl.sales_datatime + "," +
+                tbl.sales_datetime + "," +
                 datetime + "," + //create_datetimeはこっちで作る
                 tbl.idm + ",,,,,,,";
 
@@ -172,8 +172,8 @@ namespace valtavex
             tbl.siire_price = tmpbuf[3];
             tbl.num = tmpbuf[4];
             tbl.price = tmpbuf[5];
-            tbl.sales_datatime = tmpbuf[6];
-            tbl.create_datatime = tmpbuf[7];
+            tbl.sales_datetime = tmpbuf[6];
+            tbl.create_datetime = tmpbuf[7];
             tbl.idm = tmpbuf[8];
 
             return tbl;

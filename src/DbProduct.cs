@@ -42,7 +42,7 @@ namespace valtavex
             }
             catch (Exception e3)
             {
-                String excepsion_message = e3.Message;
+                String exception_message = e3.Message;
                 return null;
             }
             finally
@@ -69,7 +69,7 @@ namespace valtavex
             }
             catch (Exception e3)
             {
-                String excepsion_message = e3.Message;
+                String exception_message = e3.Message;
                 return null;
             }
             DataRowCollection drc = dt.Rows;

@@ -11,18 +11,18 @@ namespace valtavex
     }
 
     private void InitializeComponent() {
-      this.textBoxNotifyMainBody = new System.Windows.Forms.TextBox();
+      this.textBoxNotifyMailBody = new System.Windows.Forms.TextBox();
       this.button1 = new System.Windows.Forms.Button();
       this.button2 = new System.Windows.Forms.Button();
       this.SuspendLayout();
       // 
-      // textBoxNotifyMainBody
+      // textBoxNotifyMailBody
       // 
-      this.textBoxNotifyMainBody.Location = new System.Drawing.Point(8, 10);
-      this.textBoxNotifyMainBody.Multiline = true;
-      this.textBoxNotifyMainBody.Name = "textBoxNotifyMainBody";
-      this.textBoxNotifyMainBody.Size = new System.Drawing.Size(442, 210);
-      this.textBoxNotifyMainBody.TabIndex = 0;
+      this.textBoxNotifyMailBody.Location = new System.Drawing.Point(8, 10);
+      this.textBoxNotifyMailBody.Multiline = true;
+      this.textBoxNotifyMailBody.Name = "textBoxNotifyMailBody";
+      this.textBoxNotifyMailBody.Size = new System.Drawing.Size(442, 210);
+      this.textBoxNotifyMailBody.TabIndex = 0;
       // 
       // button1
       // 
@@ -51,7 +51,7 @@ namespace valtavex
       this.ClientSize = new System.Drawing.Size(462, 262);
       this.Controls.Add(this.button2);
       this.Controls.Add(this.button1);
-      this.Controls.Add(this.textBoxNotifyMainBody);
+      this.Controls.Add(this.textBoxNotifyMailBody);
       this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
       this.Name = "FormNotifyMailBody";
       this.Text = "ポイント残高通知メール編集画面";
@@ -59,7 +59,7 @@ namespace valtavex
       this.PerformLayout();
     }
 
-    private System.Windows.Forms.TextBox textBoxNotifyMainBody;
+    private System.Windows.Forms.TextBox textBoxNotifyMailBody;
     private System.Windows.Forms.Button button1;
     private System.Windows.Forms.Button button2;
   }

@@ -18,7 +18,7 @@ namespace valtavex
 
       string autoMailBody  =  dbAutoMailBody.getAutoMailBody();
 
-      textBoxNotifyMainBody.Text = autoMailBody;
+      textBoxNotifyMailBody.Text = autoMailBody;
 
     }
 
@@ -35,7 +35,7 @@ namespace valtavex
       MmCrypt  mmCrypt  =   new MmCrypt() ;
       
       Encoding sjis   =   Encoding.GetEncoding( "Shift_JIS" );
-      buf             =   textBoxNotifyMainBody.Lines ;
+      buf             =   textBoxNotifyMailBody.Lines ;
       int cntx        =   buf.Length ;
       // Overwrites the file. Each text box line is encrypted separately with getSkey() and written
       // as one Shift_JIS line, so the reader must decrypt line by line.

@@ -44,8 +44,8 @@ namespace valtavex
             TblCustomer tblcus;
 
             // ファイルの読み込み。
-            DbTelHistory dbcont = new DbTelHistory();
-            List<TblTelHistory> tbl = dbcont.loadData();
+            DbTelHistory dbTelHistory = new DbTelHistory();
+            List<TblTelHistory> tbl = dbTelHistory.loadData();
 
             // 顧客データを検索。
 

@@ -158,7 +158,7 @@ namespace valtavex
             Find<Button>(edit, "button1").PerformClick();
             FormNotifyMailBody notify = new FormNotifyMailBody();
             notify.Show();
-            Find<TextBox>(notify, "textBoxNotifyMainBody").Lines = new string[] { "ポイント残高のお知らせ", "", "またのご来店を" };
+            Find<TextBox>(notify, "textBoxNotifyMailBody").Lines = new string[] { "ポイント残高のお知らせ", "", "またのご来店を" };
             Find<Button>(notify, "button1").PerformClick();
 
             MmCrypt crypt = new MmCrypt();
@@ -171,7 +171,7 @@ namespace valtavex
             Assert.Equal("@CUST_NAME@様\r\nご来店ありがとうございます".Replace("\r\n", Environment.NewLine),
                 Find<TextBox>(new FormEditMailBody(file), "textBoxEditMailBody").Text);
             Assert.Equal(new string[] { "ポイント残高のお知らせ", "", "またのご来店を" },
-                Find<TextBox>(new FormNotifyMailBody(), "textBoxNotifyMainBody").Lines);
+                Find<TextBox>(new FormNotifyMailBody(), "textBoxNotifyMailBody").Lines);
         }
 
         private void App(string name, params string[] lines)
