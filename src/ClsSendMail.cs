@@ -27,11 +27,8 @@ namespace valtavex {
       string  smtpPort       =   dbSettings.loadSettings("smtpPort");
       string  popPort        =   dbSettings.loadSettings("popPort");
       string  mailAddress    =   mmCrypt.decrypt( mmDef.MM_SKEY_LOCAL_PASSWD , dbSettings.loadSettings("mailAddress" ) )   ;
-      string  sendAutoMail   =   dbSettings.loadSettings("sendAutoMail") ;
       string  needPopAuth    =   dbSettings.loadSettings("needPopAuth");    // POP before SMTPオプション
       string  needSSL        =   dbSettings.loadSettings("needSSL");    //SMTPTLS オプション
-
-      DbCustomer dbCustomer  =   new DbCustomer() ;
 
       // メール送信
       string      target  ;
@@ -78,7 +75,6 @@ namespace valtavex {
       string  smtpPort       =   dbSettings.loadSettings("smtpPort");
       string  popPort        =   dbSettings.loadSettings("popPort");
       string  mailAddress    =   mmCrypt.decrypt( mmDef.MM_SKEY_LOCAL_PASSWD , dbSettings.loadSettings("mailAddress" ) )   ;
-      string  sendAutoMail   =   dbSettings.loadSettings("sendAutoMail") ;
       string  needPopAuth    =   dbSettings.loadSettings("needPopAuth");    // POP before SMTPオプション
       string  needSSL        =   dbSettings.loadSettings("needSSL");    //SMTPTLS オプション
 
@@ -132,7 +128,6 @@ namespace valtavex {
       string  smtpPort        =   dbSettings.loadSettings("smtpPort");
       string  popPort         =   dbSettings.loadSettings("popPort");
 
-      string  sendAutoMail    =   dbSettings.loadSettings("sendAutoMail") ;
       string  needPopAuth     =   dbSettings.loadSettings("needPopAuth");    // POP before SMTPオプション
       string  needSSL         =   dbSettings.loadSettings("needSSL");    //SMTPTLS オプション
 
@@ -163,13 +158,10 @@ namespace valtavex {
     //
     // おまじないを置き換える
     public string replaceSystemVal( TblCustomer tbl , string body ){
-      MmUtil          mmUtil      =   new MmUtil()    ;
-      MmCrypt			  mmCrypt     =		new MmCrypt()   ;
       MmDef           mmDef       =   new MmDef()      ;
 	  
-      string name  =  (tbl.name ) ;
       if( !tbl.name.Equals("") ){
-        body    =  body.Replace( "@CUST_NAME@" , name ) ;
+        body    =  body.Replace( "@CUST_NAME@" , tbl.name ) ;
       }else{
         body    =  body.Replace( "@CUST_NAME@" , tbl.mail_address ) ;
       }

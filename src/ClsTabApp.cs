@@ -458,8 +458,6 @@ namespace valtavex {
       string   cm       =  onl.getCmByLic() ;
       
       int    displayCount  =   1  ;
-     
-      displayCount  =   1  ;
 
       string[] title  =   { 
         "No" , "メールアドレス" , "ＩＤ" , "　会員Ｎｏ　" , "氏名"

@@ -17,13 +17,10 @@ namespace valtavex
         {
             StreamReader f;
             string s;
-            bool flg;
             bool flgStart;
 
             List<String> list = new List<string>();
             Encoding enc = Encoding.GetEncoding("Shift_JIS");
-            
-            flg = false;
 
 
             try
@@ -66,11 +63,6 @@ namespace valtavex
         {
             StreamReader f;
             string s;
-            bool flg;
-
-            List<String> checklist = new List<string>();
-
-            flg = false;
 
             Encoding enc = Encoding.GetEncoding("Shift_JIS");
 

@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using System.IO;
 
-using valtavex;
-
 namespace valtavex
 {
     class DbAutoMailBody

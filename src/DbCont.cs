@@ -11,9 +11,6 @@ namespace valtavex
 
         public void save(TblCont tbl)
         {
-            // This timestamp is not written; writeTable takes its own from DateTime.Now, so the
-            // two can differ.
-            String currencytime = System.DateTime.Now.ToString("yyyy.MM.dd HH:mm:ss");
             MmDef cMMDef = new MmDef();
 
             Encoding encoding = Encoding.GetEncoding("Shift_JIS");
@@ -46,10 +43,6 @@ namespace valtavex
 
             return tbl;
         }
-
-        private int amount;
-
-        int num;
     }
     public class TblCont
     {

@@ -117,7 +117,6 @@ namespace valtavex
             int termDay;
             System.DateTime endDate;
             System.Collections.Generic.List<TblCoupon> tblcoupons = new System.Collections.Generic.List<TblCoupon>();
-            MmCrypt mcrypt = new MmCrypt();
             MmDef mc = new MmDef();
 
             //本日を取得
@@ -176,7 +175,6 @@ namespace valtavex
             int termDay;
             System.DateTime endDate;
             System.Collections.Generic.List<TblCoupon> tblcoupons = new System.Collections.Generic.List<TblCoupon>();
-            MmCrypt mcrypt = new MmCrypt();
             MmDef mc = new MmDef();
 
             //本日を取得
@@ -258,7 +256,6 @@ namespace valtavex
         //**
         public string replaceId(string old_id, string new_id)
         {
-            MmCrypt mcrypt = new MmCrypt();
             MmDef mc = new MmDef();
 
             // Lines beyond the 100000-entry buffer throw and are reported through the returned

@@ -33,7 +33,6 @@ namespace valtavex
 
             MmDef mm_def = new MmDef();
             DateTime dt_now = DateTime.Now;
-            String now_datetime = dt_now.ToString("yyyy.MM.dd HH:mm:ss");
             String now_date = dt_now.ToString("yyyy.MM.dd");
 
             System.Text.Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
@@ -123,7 +122,6 @@ namespace valtavex
             //ICチップID, 会員ID, 氏名, 郵便番号, 住所, TEL, 性別, 生年月日, メールアドレス, 備考１, 備考２, 備考３, 年代, 顧客ランク, 未使用, ふりがな, メール送信許可, 更新日, 勤務先名, 所属, KCODE, 初回利用日, 予備１～予備５
 
             MmDef mmdef = new MmDef();
-            MmCrypt mmcrypt = new MmCrypt();
 
             // 顧客データベースを読み込んで、出力します
 
@@ -201,7 +199,6 @@ namespace valtavex
         {
 
             MmDef mmdef = new MmDef();
-            MmCrypt mmcrypt = new MmCrypt();
 
             // 顧客CSVを読み込んで、顧客データベースに書き込みます
 
@@ -287,7 +284,6 @@ namespace valtavex
             // オートToIDM、IDMtoAUTO（減算、加算）の時に使われる
 
             MmDef mmdef = new MmDef();
-            MmCrypt mmcrypt = new MmCrypt();
 
             // When no master file exists, there is nothing to replace, and null is returned as
             // success.
@@ -361,7 +357,6 @@ namespace valtavex
             //ICチップID, 会員ID, 氏名, ふりがな, 郵便番号, 住所, TEL, 性別, 生年月日, 年代, メールアドレス, 顧客ランク, 勤務先名, 所属, 備考１, 備考２, 備考３
 
             MmDef mmdef = new MmDef();
-            MmCrypt mmcrypt = new MmCrypt();
 
             // 顧客データベースを読み込んで、出力します
 
@@ -429,7 +424,6 @@ namespace valtavex
             //ICチップID, 会員ID, 氏名, ふりがな, 郵便番号, 住所, TEL, 性別, 生年月日, 年代, メールアドレス, 顧客ランク, 勤務先, 所属, 備考１, 備考２, 備考３
 
             MmDef mmdef = new MmDef();
-            MmCrypt mmcrypt = new MmCrypt();
 
             // 顧客データベースを読み込んで、出力します
 
@@ -770,7 +764,6 @@ namespace valtavex
         public List<TblCustomer> loadAllData()
         {
             MmDef mmdef = new MmDef();
-            MmCrypt mmcrypt = new MmCrypt();
 
             List<TblCustomer> list = new List<TblCustomer>();
 
@@ -816,7 +809,6 @@ namespace valtavex
         public List<TblCustomer> loadAllDataMail()
         {
             MmDef mmdef = new MmDef();
-            MmCrypt mmcrypt = new MmCrypt();
 
             List<TblCustomer> list = new List<TblCustomer>();
 
@@ -1103,7 +1095,6 @@ namespace valtavex
                         // given digits, so a short input can match an unintended customer.
                         if (tel_num_decrypt.Contains(telNumber) && !tmpbuf[0].Equals("") && telNumber!="")
                         {
-                             tbl = new TblCustomer();
                             tbl = readTable(tmpbuf);
                             tbl = decrypt(tbl); //復号化する                            
                             break;
@@ -1180,7 +1171,6 @@ namespace valtavex
          public String convertCrypt(String sKeyOld, String sKeyNew)
          {
              MmDef mmdef = new MmDef();
-             MmCrypt mmcrypt = new MmCrypt();
 
              // 顧客データベースを読み込んで、新しい鍵で書き直します
 
@@ -1258,7 +1248,6 @@ namespace valtavex
         public String convertV1toV2(String sKeyOld, String sKeyNew)
         {
             MmDef mmdef = new MmDef();
-            MmCrypt mmcrypt = new MmCrypt();
 
             // 顧客データベースを読み込んで、新しい方式で書き直します
 
@@ -1409,9 +1398,6 @@ namespace valtavex
         /// <returns></returns>
         public String writeTable2(TblCustomer tbl)
         {
-            DateTime dt_now = DateTime.Now;
-            String now_datetime = dt_now.ToString("yyyy.MM.dd HH:mm:ss");
-
             // Same 27-column layout as writeTable, except column 17 keeps the stored
             // create_datetime. Re-encrypting with a new key therefore does not change the update
             // stamps.

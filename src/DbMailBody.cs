@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using System.IO;
 
-using valtavex;
-
 namespace valtavex
 {
     class DbMailBody
@@ -63,7 +61,6 @@ namespace valtavex
         public void convertMailBody(string filename, string sKeyOld, string sKeyNew)
         {
             MmCrypt mmcrypt = new MmCrypt();
-            MmDef mmdef = new MmDef();
 
 
             int count = 0;

@@ -30,7 +30,6 @@ namespace valtavex
                     // Rows with an empty first column never match, even when id is empty.
                     if (!tmpbuf[0].Equals("") && tmpbuf[0].Equals(id))
                     {
-                        tbl = new TblProduct();
                         // Needs at least fifteen fields in the row, or the lookup fails and
                         // returns null.
                         tbl = readTable(tmpbuf);

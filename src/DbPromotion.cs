@@ -17,8 +17,6 @@ namespace valtavex
         //
         public void saveData(TblPromotion tbl)
         {
-            System.DateTime currentTime = System.DateTime.Now;
-            String strnow = currentTime.ToString("yyyy.MM.dd HH:mm:ss");
             MmDef def = new MmDef();
             Encoding enc = Encoding.GetEncoding("Shift_JIS");
             StreamWriter sw = new System.IO.StreamWriter(def.MM_PATH_PROMOTION_CSV, true, enc);
@@ -74,7 +72,6 @@ namespace valtavex
             List<TblPromotion> list = new List<TblPromotion>();
             TblPromotion tbl = null;
             MmDef def = new MmDef();
-            MmCrypt crypt = new MmCrypt();
 
             if(id == "" || id == null)
             {
@@ -160,7 +157,6 @@ namespace valtavex
         public string convertCrypt(String sKeyOld, String sKeyNew)
         {
             MmDef def = new MmDef();
-            MmCrypt crypt = new MmCrypt();
 
             string[] buffer = new string[100000];
             TblPromotion tbl;
@@ -225,7 +221,6 @@ namespace valtavex
         public String replaceId(String old_id, String new_id)
         {
             MmDef def = new MmDef();
-            MmCrypt crypt = new MmCrypt();
 
             if(!System.IO.File.Exists(def.MM_PATH_PROMOTION_CSV))
             {

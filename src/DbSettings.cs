@@ -114,7 +114,6 @@ namespace valtavex
         //**
         public void convertCrypt(string value, string sKeyOld, string sKeyNew)
         {
-            MmDef mc = new MmDef();
             MmCrypt mcrypt = new MmCrypt();
 
             string value_dec;

@@ -195,8 +195,6 @@ namespace valtavex
             TblCont tbl = new TblCont();
             DbCont dbcont = new DbCont();
 
-
-            int count = 0;
             while (true)
             {
                 if (canceled)     // キャンセルされた
@@ -262,8 +260,6 @@ namespace valtavex
 
                     Application.DoEvents();
                 }
-
-                count++;
 
                 // 画面の更新
                 Application.DoEvents();

@@ -6,8 +6,6 @@ namespace valtavex
 {
     class NetPutIdm
     {
-        static String url_base = "";
-
         public int code = 0;
         public String message = "";
 
