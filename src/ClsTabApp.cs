@@ -469,16 +469,16 @@ namespace valtavex {
       html.setText( "メール本文：<br>---------------------------------------- ここから ----------------------------------------<br><br>" + (bodys+cm).Replace( System.Environment.NewLine , "<br />") + "<br>---------------------------------------- ここまで ----------------------------------------" ) ;
       html.openTable() ;
       html.setTableTitle( title ) ;
-      foreach( var list1val in tbls ){
+      foreach( var customer in tbls ){
         // Numbering counts only listed rows, so skipped customers leave no gap.
-        if( list1val.id == "" || list1val.mail_address.Equals("") ){
+        if( customer.id == "" || customer.mail_address.Equals("") ){
           continue ;
         }
         plist[0]  =   displayCount.ToString() ;
-        plist[1]  =   list1val.mail_address ;
-        plist[2]  =   list1val.id ;
-        plist[3]  =   list1val.stapoid ;
-        plist[4]  =   list1val.name ;
+        plist[1]  =   customer.mail_address ;
+        plist[2]  =   customer.id ;
+        plist[3]  =   customer.stapoid ;
+        plist[4]  =   customer.name ;
         html.setTableData( plist ) ;
 
         displayCount++  ;

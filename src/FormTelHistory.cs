@@ -45,13 +45,13 @@ namespace valtavex
 
             // ファイルの読み込み。
             DbTelHistory dbTelHistory = new DbTelHistory();
-            List<TblTelHistory> tbl = dbTelHistory.loadData();
+            List<TblTelHistory> histories = dbTelHistory.loadData();
 
             // 顧客データを検索。
 
             tblbk.Clear();
             this.dataGridViewTelHistory.Rows.Clear();
-            foreach (TblTelHistory t in tbl)
+            foreach (TblTelHistory t in histories)
             {
                 // Each record costs one customer lookup by phone number, so a long history means
                 // as many lookups.
